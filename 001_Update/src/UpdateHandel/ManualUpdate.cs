@@ -1,0 +1,40 @@
+using System.Diagnostics;
+using System.Threading.Tasks;
+using Update.Model;
+using Update.ViewModels;
+
+namespace Update.UpdateHandel
+{
+    public class ManualUpdate : AbstractUpdate
+    {
+        public ManualUpdate(UpdateViewModel updateModel) : base(updateModel)
+        {
+        }
+
+        public override async void StartCheckUpdate()
+        {
+            ShowUpdateView();
+            var stop = new Stopwatch();
+            stop.Start();
+            UpdateStatus updateResult;
+            updateResult = await GetUpdateResult();
+            stop.Stop();
+            var k2000 = 2000.00 - stop.Elapsed.TotalMilliseconds;
+            if (k2000 > 0)
+                await Task.Delay((int)k2000);
+            switch (updateResult)
+            {
+                case UpdateStatus.Success:
+                    _updateModel.ChangeUpdateStep(UpdateStep.ShowUpdateHint);
+
+                    break;
+                case UpdateStatus.NoRefresh:
+                    _updateModel.ChangeUpdateStep(UpdateStep.NoRefresh);
+                    break;
+                default:
+                    _updateModel.ChangeUpdateStep(UpdateStep.Error);
+                    break;
+            }
+        }
+    }
+}
