@@ -81,13 +81,13 @@ namespace Unzip
                 case UnzipType.MoveFile:
                     rev = MoveFile(info.FileMoveInfo);
                     break;
-                case UnzipType.KillProcess:
+                case UnzipType.KillProgram:
                     rev = KillProgramInfo(info.ProgramInfo);
                     break;
                 case UnzipType.StartProgram:
                     rev = StartProgram(info.ProgramInfo);
                     break;
-                case UnzipType.DeleteDir:
+                case UnzipType.DeleteDirectory:
                     rev = DeleteDir(info.ProgramInfo);
                     break;
 
