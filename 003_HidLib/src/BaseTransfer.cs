@@ -110,9 +110,9 @@ namespace HidLib
                     {
                         continue;
                     }
-                    // The whole buffer is passed on even when fewer bytes were read; the buffer is
-                    // reused on every pass.
-                    AddData(data);
+                    // Only the bytes read are passed on: the buffer is reused on every pass, so
+                    // its tail still holds bytes of an earlier, longer read.
+                    AddData(data.Take(readed).ToArray());
                 }
                 catch (Exception ex)
                 {
