@@ -4,6 +4,8 @@ using System.Runtime.CompilerServices;
 using log4net;
 using log4net.Appender;
 
+[assembly: log4net.Config.XmlConfigurator(ConfigFile = "log4net.config")]
+
 namespace Update.Log
 {
     public class LogHelper

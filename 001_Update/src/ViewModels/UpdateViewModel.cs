@@ -16,7 +16,7 @@ using Update.Unzip;
 
 namespace Update.ViewModels
 {
-    public class UpdateViewModel : ViewModelBase, IViewClose
+    public class UpdateViewModel : ViewModelBase, IViewClose, IViewLoaded, IViewCloseCompleted, IViewClosing
     {
         private readonly IConfigService _configService;
         private readonly UnzipClient _unzipClient;

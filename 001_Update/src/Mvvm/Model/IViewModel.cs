@@ -1,0 +1,9 @@
+namespace Update.Mvvm.Model
+{
+    /// <summary>
+    /// 视图模型标记接口
+    /// </summary>
+    public interface IViewModel
+    {
+    }
+}
