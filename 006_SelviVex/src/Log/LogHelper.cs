@@ -3,6 +3,8 @@ using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 
+[assembly: log4net.Config.XmlConfigurator(ConfigFile = "log4net.config")]
+
 namespace SelviVex.Log
 {
     public class LogHelper
