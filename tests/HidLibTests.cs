@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using HidLib;
 using Xunit;
 
@@ -78,6 +79,31 @@ namespace Tests
                 Assert.Equal(first, Encoding.ASCII.GetString(frame));
                 Assert.True(frames.TryTake(out frame, 5000));
                 Assert.Equal("\u0002bcdefg\u0003", Encoding.ASCII.GetString(frame));
+            }
+
+            [Fact]
+            public async Task AWriteThatEndsOnAnotherThreadLetsTheNextWriteGo()
+            {
+                using var pty = new PtyPair();
+                using var transfer = new ComTransfer(Stx, Etx);
+                Assert.True(transfer.TryOpen());
+                using var box = new FileStream(pty.BoxPort, FileMode.Open, FileAccess.ReadWrite);
+
+                // The first write starts on a thread that then stays blocked, so it ends on another.
+                using var release = new ManualResetEventSlim();
+                var writer = new Thread(() => { transfer.WriteAsync(new byte[] { Stx, Etx }).Wait(); release.Wait(); });
+                writer.Start();
+                try
+                {
+                    await Task.Delay(500);
+                    var write = transfer.WriteAsync(new byte[] { Stx, Etx });
+                    Assert.True(await Task.WhenAny(write, Task.Delay(3000)) == write, "the write lock outlived the first write");
+                }
+                finally
+                {
+                    release.Set();
+                    writer.Join();
+                }
             }
         }
     }

@@ -68,9 +68,10 @@ namespace HidLib
             while (true)
             {
                 // The named mutex is system-wide, so writes from every process using this library
-                // go out one at a time. If another owner holds it, this retries every 50 ms until
-                // it can create it fresh.
-                mutex = new Mutex(true, WriteDataKey, out bool createdNew);
+                // go out one at a time. While another writer's mutex exists, this retries every 50
+                // ms until it can create it fresh. It is not taken as owned: the await may end on
+                // another thread, and an owned mutex outlives Dispose until its owner thread ends.
+                mutex = new Mutex(false, WriteDataKey, out bool createdNew);
                 if (createdNew)
                     break;
                 mutex.Dispose();

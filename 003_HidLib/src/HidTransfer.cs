@@ -84,8 +84,9 @@ namespace HidLib
             while (true)
             {
                 // The named mutex is shared machine-wide, so writers in other processes also wait;
-                // polling every 50 ms is used instead of a blocking wait.
-                mutex = new(true, WriteDataKey, out var aquired);
+                // polling every 50 ms is used instead of a blocking wait. It is not taken as owned,
+                // as in BaseTransfer.
+                mutex = new(false, WriteDataKey, out var aquired);
                 if (aquired) break;
                 mutex.Dispose();
                 await Task.Delay(50);
