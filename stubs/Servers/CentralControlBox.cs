@@ -5,7 +5,6 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO.Ports;
-using System.Text;
 using System.Threading.Tasks;
 using CentralControlTransferLib;
 using CentralControlTransferLib.Command;
@@ -44,11 +43,7 @@ namespace StandInServers
 
         private void Send(CmdInfo info)
         {
-            var body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(info));
-            var data = new byte[body.Length + 2];
-            data[0] = CentralControlTransferHelper.StartByte;
-            body.CopyTo(data, 1);
-            data[data.Length - 1] = CentralControlTransferHelper.EndByte;
+            var data = CentralControlTransferHelper.GetBytes(JsonConvert.SerializeObject(info));
             lock (_port)
             {
                 _port.BaseStream.Write(data, 0, data.Length);
@@ -97,7 +92,8 @@ namespace StandInServers
                 return;
             }
 
-            var info = JsonConvert.DeserializeObject<CmdInfo>(Encoding.UTF8.GetString(_frame.ToArray(), 1, _frame.Count - 1));
+            _frame.Add(b);
+            var info = JsonConvert.DeserializeObject<CmdInfo>(CentralControlTransferHelper.GetCommand(_frame.ToArray(), out _));
             _frame.Clear();
             Console.WriteLine($"box received: {info.Cmd} {info.Data}");
             Received.Add(info);
