@@ -7,6 +7,7 @@ using StandInServers;
 using Update.Common;
 using Update.Model;
 using Update.Service.IService;
+using Update.ServiceLocator;
 using Update.ViewModels;
 using Xunit;
 
@@ -118,6 +119,19 @@ namespace Tests
             Assert.Equal(UpdateStatus.Success, await model.GetUpdateResult());
             Assert.False(model.GetDownloadFileInfo().IsDownload);
             configService.ClearDownloadDir();
+        }
+
+        [Fact]
+        public void ResolveScopeKeepsTheInstanceUntilTheContainerEnds()
+        {
+            var builder = new ContainerBuilder();
+            builder.Register(c => new MemoryStream());
+            var container = builder.Build();
+
+            var stream = container.ResolveScope<MemoryStream>();
+            Assert.True(stream.CanRead);
+            container.Dispose();
+            Assert.False(stream.CanRead);
         }
 
         [Theory]

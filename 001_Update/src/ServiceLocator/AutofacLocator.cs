@@ -19,7 +19,9 @@ namespace Update.ServiceLocator
 
         public static T ResolveScope<T>(this IContainer container)
         {
-            using var scope = container.BeginLifetimeScope();
+            // The scope ends with the container, so the instance stays usable until then.
+            var scope = container.BeginLifetimeScope();
+            container.Disposer.AddInstanceForDisposal(scope);
             return scope.Resolve<T>();
         }
     }

@@ -39,6 +39,9 @@ namespace Update.Unzip
                 }
                 if (_pipeClient.IsConnected)
                 {
+                    // The helper writes each reply as one message; reading in message mode lets
+                    // SendInfo read a reply whole, however many reads it takes.
+                    _pipeClient.ReadMode = PipeTransmissionMode.Message;
                     return true;
                 }
             }
@@ -136,8 +139,13 @@ namespace Update.Unzip
             _pipeClient.WaitForPipeDrain();
             //等待读
             byte[] receiveBytes = new byte[10 * 1024];
-            var receiveLength = await _pipeClient.ReadAsync(receiveBytes, 0, receiveBytes.Length);
-            return Encoding.UTF8.GetString(receiveBytes, 0, receiveLength)
+            using var receiveStream = new MemoryStream();
+            do
+            {
+                var receiveLength = await _pipeClient.ReadAsync(receiveBytes, 0, receiveBytes.Length);
+                receiveStream.Write(receiveBytes, 0, receiveLength);
+            } while (!_pipeClient.IsMessageComplete);
+            return Encoding.UTF8.GetString(receiveStream.ToArray())
                             .JsonFromString<UnZipReceiveInfo>();
         }
 

@@ -532,19 +532,22 @@ namespace Update.Theme.Helper
             {
                 return;
             }
-            // Each change of the value adds another Loaded handler, and each handler keeps the
-            // minLength it was created with. The text is checked only at load time, so later text
-            // changes do not update the ToolTip.
-            tb.Loaded += (sender, args) =>
+            // One Loaded handler per TextBlock, which reads the value current at load time. The
+            // text is checked only at load time, so later text changes do not update the ToolTip.
+            tb.Loaded -= TextBlockOnLoaded;
+            tb.Loaded += TextBlockOnLoaded;
+        }
+
+        private static void TextBlockOnLoaded(object sender, RoutedEventArgs e)
+        {
+            var tb = (TextBlock)sender;
+            var text = tb.Text;
+            // The comparison is strictly greater than. With the default 0, any non-empty text
+            // gets a ToolTip.
+            if (text != null && text.Length > GetShowTooltipMinLength(tb))
             {
-                var text = tb.Text;
-                // The comparison is strictly greater than. With the default 0, any non-empty text
-                // gets a ToolTip.
-                if (text != null && text.Length > minLength)
-                {
-                    tb.ToolTip = tb.Text;
-                }
-            };
+                tb.ToolTip = tb.Text;
+            }
         }
 
         public static void SetShowTooltipMinLength(DependencyObject element, int value)
