@@ -82,6 +82,20 @@ namespace Tests
             }
 
             [Fact]
+            public void ALineThatIsGoneRaisesDeviceRemovedOnce()
+            {
+                var pty = new PtyPair();
+                using var transfer = new ComTransfer(Stx, Etx);
+                int removed = 0;
+                transfer.DeviceRemoved += () => Interlocked.Increment(ref removed);
+                Assert.True(transfer.TryOpen());
+
+                pty.Dispose();
+                Thread.Sleep(2000);
+                Assert.Equal(1, removed);
+            }
+
+            [Fact]
             public async Task AWriteThatEndsOnAnotherThreadLetsTheNextWriteGo()
             {
                 using var pty = new PtyPair();

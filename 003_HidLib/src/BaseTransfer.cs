@@ -117,10 +117,16 @@ namespace HidLib
                 }
                 catch (Exception ex)
                 {
-                    // Yielding keeps the loop from spinning inside the catch while the stream
-                    // keeps failing; the loop only stops when Dispose clears the flag.
                     await Task.Yield();
                     Error?.Invoke(ex);
+                    // A read that fails while reading is still wanted means the line is gone:
+                    // reading stops and DeviceRemoved is raised once, so the owner can link again.
+                    // After Dispose the flag is already clear.
+                    if (_isReadData)
+                    {
+                        _isReadData = false;
+                        OnDeviceRemoved();
+                    }
                 }
             }
         }
