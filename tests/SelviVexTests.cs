@@ -4,11 +4,15 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
+using Autofac;
 using CentralControlTransferLib;
 using CentralControlTransferLib.Command;
 using HidLib;
 using Newtonsoft.Json;
 using SelviVex.Common;
+using SelviVex.Extensions;
+using SelviVex.Model;
+using SelviVex.ServiceLocator;
 using StandInServers;
 using Xunit;
 
@@ -65,13 +69,72 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// A line whose box answers each command twice, before the write returns.
+        /// </summary>
+        private class QuickBoxTransfer : ITransfer
+        {
+            public event Action<byte[]> ReceiveData;
+            public event Action<Exception> Error;
+            public event Action DeviceRemoved;
+            public event Action<byte[]> ReadData;
+
+            public bool TryOpen() => true;
+
+            public Task WriteAsync(byte[] data)
+            {
+                ReceiveData?.Invoke(data);
+                ReceiveData?.Invoke(data);
+                return Task.CompletedTask;
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+
+        [Fact]
+        public async Task ZkHelperTakesAnAnswerThatComesBeforeTheWriteEnds()
+        {
+            using var zkHelper = new ZkHelper(new QuickBoxTransfer());
+
+            var answer = await zkHelper.SendCommandAsync(new CmdInfo { Cmd = Cmd.ShutDownResult, Data = "false" });
+            Assert.Equal(Cmd.ShutDownResult, answer?.Cmd);
+        }
+
+        [Fact]
+        public void ResolveScopeKeepsTheInstanceUntilTheContainerEnds()
+        {
+            var container = AutofacBuildHelper.InitContainer(builder => builder.Register(c => new MemoryStream()));
+
+            var stream = container.ResolveScope<MemoryStream>();
+            Assert.True(stream.CanRead);
+            container.Dispose();
+            Assert.False(stream.CanRead);
+        }
+
+        [Fact]
+        public void SettingsSaveToAPlainFileName()
+        {
+            var fileName = Guid.NewGuid().ToString("N") + ".json";
+            try
+            {
+                new AppSettingInfo { UpdateName = "Update.exe" }.JsonSerializeObjectToFile(fileName);
+                Assert.Equal("Update.exe", fileName.JsonDeserializeObjectFromFile<AppSettingInfo>().UpdateName);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
         [Fact]
         public void StartSelfUpdateCopiesUpdateTempIntoUpdateOrKeepsIt()
         {
             var baseDir = AppDomain.CurrentDomain.BaseDirectory;
             var temp = Path.Combine(baseDir, "UpdateTemp");
             var update = Path.Combine(baseDir, "Update");
-            var helper = new UpdateHelper(new SelviVex.Model.AppSettingInfo());
+            var helper = new UpdateHelper(new AppSettingInfo());
             try
             {
                 Directory.CreateDirectory(Path.Combine(temp, "lib"));

@@ -35,19 +35,21 @@ namespace SelviVex.Common
                 return;
             }
             var cmdInfo = cmdStr.JsonDeserializeObject<CmdInfo>();
-            // Replies for commands other than the last one sent are ignored.
+            // Replies for commands other than the last one sent are ignored, and so is a reply
+            // after the first, or after the timeout.
             if (cmdInfo.Cmd == _sendCmd)
             {
-                _task.SetResult(cmdInfo);
+                _task.TrySetResult(cmdInfo);
             }
         }
 
         public async Task<CmdInfo> SendCommandAsync(CmdInfo cmdInfo)
         {
             var writeBytes = CentralControlTransferHelper.GetBytes(cmdInfo.JsonSerializeObject());
-            await _transfer.WriteAsync(writeBytes);
+            // Set before the write, since the reply may come before the write returns.
             _sendCmd = cmdInfo.Cmd;
             _task = new TaskCompletionSource<CmdInfo>();
+            await _transfer.WriteAsync(writeBytes);
             // Whichever finishes first wins; a timeout returns null after 3 s.
             var result = await Task.WhenAny(_task.Task, CreateTimeout());
             var info = await result;

@@ -82,8 +82,8 @@ namespace SelviVex.CustomControls
         private void AnimatedImageControl(string path)
         {
             FileInfo fi = new FileInfo(path);
-            // A zero-length file is ignored. A missing file throws here and is swallowed in
-            // CreateFromSourceString.
+            // A zero-length file is ignored. A missing file throws here, and CreateFromSourceString
+            // raises OnFileLoadError for it.
             if (fi.Length < 1)
             {
 
@@ -112,8 +112,7 @@ namespace SelviVex.CustomControls
 
         void UnloadHandler(object sender, object e)
         {
-            // Runs once. A later Loaded still reloads GifSource, but no second unload will dispose
-            // it.
+            // Runs once per load: the next Loaded arms it again along with reloading GifSource.
             this.Unloaded -= UnloadHandler;
             this.Dispose();
         }
@@ -189,12 +188,12 @@ namespace SelviVex.CustomControls
                     }
                 }
             }
-            catch (ArgumentException)
+            catch (Exception ex) when (ex is ArgumentException || ex is FileNotFoundException)
             {
-                // Invalid URI
+                // Invalid URI, or a missing file or pack resource
                 RoutedEventArgs args = new RoutedEventArgs(OnFileLoadErrorEvent, this);
-                // Raised for an ArgumentException, such as new Bitmap on data GDI+ cannot read. A
-                // missing file or pack resource falls into the silent catch below.
+                // Raised for an ArgumentException, such as new Bitmap on data GDI+ cannot read, and
+                // for a file or pack resource that is not there.
                 this.RaiseEvent(args);
             }
             catch (Exception)
@@ -331,6 +330,8 @@ namespace SelviVex.CustomControls
 
         void OnLoaded(object sender, RoutedEventArgs e)
         {
+            this.Unloaded -= UnloadHandler;
+            this.Unloaded += UnloadHandler;
             LoadGifSource();
         }
 

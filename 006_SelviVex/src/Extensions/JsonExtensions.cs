@@ -73,9 +73,9 @@ namespace SelviVex.Extensions
             if (obj == null)
                 return;
 
-            // Creates any missing parent folders. An existing file is overwritten, not appended
-            // to.
-            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
+            // Creates any missing parent folders of the full path, so a plain file name goes to
+            // the current folder. An existing file is overwritten, not appended to.
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
             using (var sw = new StreamWriter(filePath))
             {
                 JsonToStreamWriter(obj, sw);

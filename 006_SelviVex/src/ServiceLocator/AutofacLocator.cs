@@ -43,11 +43,10 @@ namespace SelviVex.ServiceLocator
         /// </summary>
         public static T ResolveScope<T>(this IContainer container)
         {
-            // The child scope is disposed before the caller receives the instance.
-            using (var scope = container.BeginLifetimeScope())
-            {
-                return scope.Resolve<T>();
-            }
+            // The child scope ends with the container, so the instance stays usable until then.
+            var scope = container.BeginLifetimeScope();
+            container.Disposer.AddInstanceForDisposal(scope);
+            return scope.Resolve<T>();
         }
     }
 

@@ -41,8 +41,9 @@ namespace SelviVex.Theme.Converter
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // Returns the parameter whatever the incoming value is, true or false.
-            return parameter;
+            // Only the state that Convert gives for an equal value writes the parameter back; the
+            // other state, such as a radio button unchecked by another in its group, writes nothing.
+            return Equals(value, !IsReserve) ? parameter : Binding.DoNothing;
         }
     }
 }
