@@ -34,8 +34,8 @@ namespace Unzip
             var unzipServer = new UnzipServer();
             await unzipServer.StartServer(pipeName);
 
-            // StartServer loops forever, so this is reached only if the server task ends; normal
-            // shutdown comes from the parent watcher.
+            // StartServer returns once the updater disconnects; normal shutdown still comes from
+            // the parent watcher.
             Console.ReadLine();
         }
 

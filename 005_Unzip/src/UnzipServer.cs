@@ -56,6 +56,11 @@ namespace Unzip
                 try
                 {
                     int readLength = await serverPipe.ReadAsync(receiveBytes, 0, receiveBytes.Length);
+                    // Zero bytes means the client has disconnected; the loop ends with it.
+                    if (readLength == 0)
+                    {
+                        break;
+                    }
                     UnzipSendInfo unzipSendInfo = Encoding.UTF8.GetString(receiveBytes, 0, readLength).JsonFromString<UnzipSendInfo>();
                     string jsonString = HandInfo(unzipSendInfo).JsonToString();
                     byte[] sendBytes = Encoding.UTF8.GetBytes(jsonString);
