@@ -36,9 +36,8 @@ namespace AlreRa
         /// <returns></returns>
         private IEnumerable<string> GetVCVersion2005_2013()
         {
-            // These are packed product codes as used under Installer\Products, not braced GUIDs,
-            // and are compared case-sensitively by List.Contains, so casing must match the key
-            // names exactly.
+            // These are packed product codes as used under Installer\Products, not braced GUIDs.
+            // Registry key names ignore case, and so does the comparison with them.
             List<string> vcGuids = new List<string> { "1af2a8da7e60d0b429d7e6453b3d0182", "c1c4f01781cc94c4c8fb1542c0981a2a"/*2013 X86 X64 Redistributable - 12.0.30501.0*/ ,
                 "67D6ECF5CD5FBA732B8B22BAC8DE1B4D","6E815EB96CCE9A53884E7857C57002F0", /*14.0.23026.0 Redistributable - x86,x64 2015*/
                 "1926E8D15D0BCE53481466615F760A7F" /*11.0.61030.0 Redistributable - x86,x64 2012*/ ,
@@ -54,7 +53,7 @@ namespace AlreRa
                 // are reported; other runtimes are skipped.
                 foreach (var item in installerRegKey.GetSubKeyNames())
                 {
-                    if (vcGuids.Contains(item) && TryReadSubKey(installerRegKey, item, "ProductName", out string value))
+                    if (vcGuids.Contains(item, StringComparer.OrdinalIgnoreCase) && TryReadSubKey(installerRegKey, item, "ProductName", out string value))
                         yield return value;
                 }
             }
@@ -107,7 +106,7 @@ namespace AlreRa
 
                 foreach (var item in installerRegKey.GetSubKeyNames())
                 {
-                    if (vcGuids.Contains(item) && TryReadSubKey(installerRegKey, item, "DisplayName", out string value))
+                    if (vcGuids.Contains(item, StringComparer.OrdinalIgnoreCase) && TryReadSubKey(installerRegKey, item, "DisplayName", out string value))
                         yield return value;
                 }
             }

@@ -44,8 +44,9 @@ namespace AlreRa
 
             // GetResponse throws WebException for most non-success statuses, so the check below
             // mainly catches other 2xx or 3xx codes.
-            var response = (HttpWebResponse)request.GetResponse();
-            string result = new StreamReader(response.GetResponseStream()).ReadToEnd();
+            using var response = (HttpWebResponse)request.GetResponse();
+            using var reader = new StreamReader(response.GetResponseStream());
+            string result = reader.ReadToEnd();
             if (response.StatusCode != HttpStatusCode.OK)
             {
                 throw new SystemException("Sensors Analytics SDK send response is not 200, content: " + result);
