@@ -18,7 +18,7 @@ namespace Tests
             using var pty = new PtyPair();
             using var box = new CentralControlBox(pty.BoxPort);
             box.Start();
-            using var transfer = new ComTransfer(CentralControlTransferHelper.StartByte, CentralControlTransferHelper.EndByte);
+            using var transfer = new ComTransfer(pty.ProgramPort, 115200, CentralControlTransferHelper.StartByte, CentralControlTransferHelper.EndByte);
             var frames = new BlockingCollection<byte[]>();
             transfer.ReceiveData += frames.Add;
             Assert.True(transfer.TryOpen());

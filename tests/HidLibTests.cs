@@ -59,7 +59,7 @@ namespace Tests
             public void ComTransferFramesOnlyTheBytesEachReadGives()
             {
                 using var pty = new PtyPair();
-                using var transfer = new ComTransfer(Stx, Etx);
+                using var transfer = new ComTransfer(pty.ProgramPort, 115200, Stx, Etx);
                 var frames = new BlockingCollection<byte[]>();
                 transfer.ReceiveData += frames.Add;
                 Assert.True(transfer.TryOpen());
@@ -85,7 +85,7 @@ namespace Tests
             public void ALineThatIsGoneRaisesDeviceRemovedOnce()
             {
                 var pty = new PtyPair();
-                using var transfer = new ComTransfer(Stx, Etx);
+                using var transfer = new ComTransfer(pty.ProgramPort, 115200, Stx, Etx);
                 int removed = 0;
                 transfer.DeviceRemoved += () => Interlocked.Increment(ref removed);
                 Assert.True(transfer.TryOpen());
@@ -99,7 +99,7 @@ namespace Tests
             public async Task AWriteThatEndsOnAnotherThreadLetsTheNextWriteGo()
             {
                 using var pty = new PtyPair();
-                using var transfer = new ComTransfer(Stx, Etx);
+                using var transfer = new ComTransfer(pty.ProgramPort, 115200, Stx, Etx);
                 Assert.True(transfer.TryOpen());
                 using var box = new FileStream(pty.BoxPort, FileMode.Open, FileAccess.ReadWrite);
 

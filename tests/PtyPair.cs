@@ -7,15 +7,16 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// A socat pty pair in a new folder that becomes the current one: the program's end is named
-    /// COM1, ComTransfer's default port, and the box's end is named ZK.
+    /// A socat pty pair in a new folder: the program's end is named COM1, ComTransfer's default
+    /// port, and the box's end is named ZK. Only a test that opens the default port makes the folder
+    /// the current one, so a DeviceHelper left linking after its test finds no COM1 later.
     /// </summary>
     public sealed class PtyPair : IDisposable
     {
         private readonly Process _socat;
         private readonly string _oldDirectory = Environment.CurrentDirectory;
 
-        public PtyPair()
+        public PtyPair(bool asCurrentFolder = false)
         {
             Folder = Path.Combine(Path.GetTempPath(), "pty-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Folder);
@@ -30,12 +31,17 @@ namespace Tests
                 Assert.True(stopwatch.ElapsedMilliseconds < 10000, "socat made no pty pair");
                 Thread.Sleep(20);
             }
-            Environment.CurrentDirectory = Folder;
+            if (asCurrentFolder)
+            {
+                Environment.CurrentDirectory = Folder;
+            }
         }
 
         public string Folder { get; }
 
         public string BoxPort => Path.Combine(Folder, "ZK");
+
+        public string ProgramPort => Path.Combine(Folder, "COM1");
 
         public void Dispose()
         {
@@ -47,7 +53,7 @@ namespace Tests
     }
 
     /// <summary>
-    /// Tests that use a pty pair change the current folder, so they run one at a time.
+    /// Tests that use a pty pair may change the current folder, so they run one at a time.
     /// </summary>
     [CollectionDefinition("serial line", DisableParallelization = true)]
     public class SerialLineCollection

@@ -34,7 +34,7 @@ namespace Tests
                 device.Start();
                 await Task.Delay(500);
 
-                using var pty = new PtyPair();
+                using var pty = new PtyPair(asCurrentFolder: true);
                 using var box = new CentralControlBox(pty.BoxPort);
                 box.Start();
 
@@ -61,7 +61,7 @@ namespace Tests
             public async Task ZkHelperGivesNullWhenTheBoxDoesNotAnswer()
             {
                 using var pty = new PtyPair();
-                using var transfer = new ComTransfer(CentralControlTransferHelper.StartByte, CentralControlTransferHelper.EndByte);
+                using var transfer = new ComTransfer(pty.ProgramPort, 115200, CentralControlTransferHelper.StartByte, CentralControlTransferHelper.EndByte);
                 Assert.True(transfer.TryOpen());
                 using var zkHelper = new ZkHelper(transfer);
 
