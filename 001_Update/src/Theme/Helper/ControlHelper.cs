@@ -524,7 +524,7 @@ namespace Update.Theme.Helper
         /// <param name="e"></param>
         private static void ShowTooltipMinLengthPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (!(e.NewValue is int minLength))
+            if (!(e.NewValue is int))
             {
                 return;
             }
