@@ -169,7 +169,7 @@ namespace Update.Common
                             return;
                         }
 
-                        int progress = GetProcessPercent(fileSize.GetValueOrDefault(), downloadSize);
+                        int progress = GetProgressPercent(fileSize.GetValueOrDefault(), downloadSize);
                         downloadProgress(progress);
                     });
                 return (true, null);
@@ -180,7 +180,7 @@ namespace Update.Common
             }
         }
 
-        private static int GetProcessPercent(long totalSize, long curSize)
+        private static int GetProgressPercent(long totalSize, long curSize)
         {
             if (curSize >= totalSize)
             {
@@ -244,7 +244,7 @@ namespace Update.Common
                         return (false, moveReceiveInfo.ErrorMsg);
                     }
 
-                    unzipProgress?.Invoke(GetProcessPercent(filePaths.Length, ++cout), copyFilePath);
+                    unzipProgress?.Invoke(GetProgressPercent(filePaths.Length, ++cout), copyFilePath);
                     await System.Threading.Tasks.Task.Delay(10);
                 }
 

@@ -19,9 +19,9 @@ namespace Update.UpdateHandel
             UpdateStatus updateResult;
             updateResult = await GetUpdateResult();
             stop.Stop();
-            var k2000 = 2000.00 - stop.Elapsed.TotalMilliseconds;
-            if (k2000 > 0)
-                await Task.Delay((int)k2000);
+            var remainingMilliseconds = 2000.00 - stop.Elapsed.TotalMilliseconds;
+            if (remainingMilliseconds > 0)
+                await Task.Delay((int)remainingMilliseconds);
             switch (updateResult)
             {
                 case UpdateStatus.Success:

@@ -216,12 +216,12 @@ namespace Update.ViewModels
 
         private async Task<bool> CloseMainProgram()
         {
-            var closeProgress = UpdateHelper.GetRunningPrograms(_updateConfigInfo.ClosePrograms).ToArray();
-            closeProgress = UpdateHelper.KillProgram(closeProgress).ToArray();
-            if (!closeProgress.Any()) return true;
-            closeProgress = (await UpdateHelper.KillProgramFormUnzip(_unzipClient, closeProgress)).ToArray();
-            if (!closeProgress.Any()) return true;
-            await _uploadError.Upload("关闭进程失败，" + string.Join(",", closeProgress));
+            var closePrograms = UpdateHelper.GetRunningPrograms(_updateConfigInfo.ClosePrograms).ToArray();
+            closePrograms = UpdateHelper.KillProgram(closePrograms).ToArray();
+            if (!closePrograms.Any()) return true;
+            closePrograms = (await UpdateHelper.KillProgramFormUnzip(_unzipClient, closePrograms)).ToArray();
+            if (!closePrograms.Any()) return true;
+            await _uploadError.Upload("关闭进程失败，" + string.Join(",", closePrograms));
             return false;
         }
 

@@ -149,14 +149,14 @@ namespace Update.Theme.Helper
         /// </summary>
         public static readonly DependencyProperty IsAllowDragTitleProperty =
             DependencyProperty.RegisterAttached("IsAllowDragTitle", typeof(bool), typeof(ControlHelper),
-                new PropertyMetadata(false, PropertyChangedCallback));
+                new PropertyMetadata(false, IsAllowDragTitlePropertyChangedCallback));
 
         /// <summary>
         /// 属性值更改后，添加逻辑
         /// </summary>
         /// <param name="d"></param>
         /// <param name="e"></param>
-        private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void IsAllowDragTitlePropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             // This callback handles IsAllowDragTitle only. The drag handler is wired to the
             // element named BrTitle.
