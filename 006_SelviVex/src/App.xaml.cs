@@ -157,8 +157,8 @@ namespace SelviVex
             if (_mainView == null)
             {
                 _mainView = new MainView();
-                var mainView = AutofacLocator.Current.Resolve<MainViewModel>();
-                _mainView.RegisterDataContext(mainView);
+                var mainViewModel = AutofacLocator.Current.Resolve<MainViewModel>();
+                _mainView.RegisterDataContext(mainViewModel);
                 // Cleared on close so the next call builds a fresh window.
                 _mainView.Closed += MainViewOnClosed;
             }

@@ -88,14 +88,14 @@ namespace SelviVex.Common
             // Anchored and escaped so that only the leading temp path is replaced, with its
             // backslashes and dots matched literally. For example, BaseDir\UpdateTemp\a\b.dll
             // becomes BaseDir\Update\a\b.dll.
-            string rootFolder = "^" + Regex.Escape(tempFolder);
+            string replaceRegexPattern = "^" + Regex.Escape(tempFolder);
             string[] files = Directory.GetFiles(tempFolder, ".", SearchOption.AllDirectories);
             bool isSuccess = true;
             foreach (string file in files)
             {
-                string newFilePath = Regex.Replace(file, rootFolder, destDirName);
-                string rootDir = Path.GetDirectoryName(newFilePath);
-                Directory.CreateDirectory(rootDir);
+                string newFilePath = Regex.Replace(file, replaceRegexPattern, destDirName);
+                string newFileDir = Path.GetDirectoryName(newFilePath);
+                Directory.CreateDirectory(newFileDir);
                 try
                 {
                     File.Copy(file, newFilePath, true);

@@ -88,8 +88,8 @@ namespace SelviVex.Extensions
                 return;
 
             // CreateDefault picks up the global DefaultSettings set in the static constructor.
-            var dejson = JsonSerializer.CreateDefault();
-            dejson.Serialize(sw, obj);
+            var serializer = JsonSerializer.CreateDefault();
+            serializer.Serialize(sw, obj);
         }
 
         
@@ -123,8 +123,8 @@ namespace SelviVex.Extensions
 
             using (JsonReader reader = new JsonTextReader(sr))
             {
-                var json = JsonSerializer.CreateDefault();
-                return json.Deserialize<T>(reader);
+                var serializer = JsonSerializer.CreateDefault();
+                return serializer.Deserialize<T>(reader);
             }
         }
 
@@ -163,13 +163,13 @@ namespace SelviVex.Extensions
             if (obj == null)
                 return default(T);
 
-            var json= JsonSerializer.CreateDefault();
+            var serializer= JsonSerializer.CreateDefault();
 
             // The round trip goes through JObject, so obj must serialize to a JSON object. An
             // array or a primitive throws here.
-            var jobj= JObject.FromObject(obj,json);
+            var jobj= JObject.FromObject(obj,serializer);
 
-            return jobj.ToObject<T>(json);
+            return jobj.ToObject<T>(serializer);
         }
 
     }

@@ -21,10 +21,10 @@ namespace SelviVex.Common.NamePipe
                     pipeClient.Connect(200);
                     // Disposing the writer closes the pipe, which lets the server's ReadToEnd
                     // return.
-                    using (var reader = new StreamWriter(pipeClient))
+                    using (var writer = new StreamWriter(pipeClient))
                     {
-                        reader.Write(message);
-                        reader.Flush();
+                        writer.Write(message);
+                        writer.Flush();
                     }
                 }
                 return true;

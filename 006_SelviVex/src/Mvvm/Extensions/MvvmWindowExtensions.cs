@@ -35,9 +35,9 @@ namespace SelviVex.Mvvm.Extensions
             {
                 // The link is made only when both sides opt in. Otherwise NotifyModel keeps no
                 // receiver and SendNotify throws.
-                if (model is ISendNotify sender)
+                if (model is ISendNotify sendNotify)
                 {
-                    var data=sender.NotifyModel;
+                    var data=sendNotify.NotifyModel;
                     data.SetNotify(recNotify);
                 }
             }
