@@ -15,8 +15,7 @@ namespace Update.Common
     {
         public static IContainer InitContainer()
         {
-            var container = CreateBuilder().ConfigureBuilder().ConfigUpdateInfo().Build().SetLocatorProvider();
-            return container;
+            return CreateBuilder().ConfigureBuilder().ConfigUpdateInfo().Build().SetLocatorProvider();
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace Update.Common
 
         private static ContainerBuilder CreateBuilder()
         {
-            var builder = new ContainerBuilder();
-            return builder;
+            return new ContainerBuilder();
         }
     }
 }

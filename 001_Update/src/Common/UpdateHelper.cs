@@ -348,8 +348,7 @@ namespace Update.Common
         public static string GetByteSizeStr(long? fileSize)
         {
             string result = "";
-            long size = 0;
-            size = fileSize.GetValueOrDefault();
+            long size = fileSize.GetValueOrDefault();
             if (size < 1024)
                 result = size.ToString("F2") + " Byte";
             else if (size >= 1024 && size < 1024 * 1024)

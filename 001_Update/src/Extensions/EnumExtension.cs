@@ -12,8 +12,7 @@ namespace Update.Extensions
         public static T GetAttribute<T>(this Enum value) where T : Attribute
         {
             System.Reflection.FieldInfo fi = value.GetType().GetField(value.ToString());
-            T attribute = Attribute.GetCustomAttribute(fi, typeof(T)) as T;
-            return attribute;
+            return Attribute.GetCustomAttribute(fi, typeof(T)) as T;
         }
 
         /// <summary>

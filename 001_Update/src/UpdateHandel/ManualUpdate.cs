@@ -16,8 +16,7 @@ namespace Update.UpdateHandel
             ShowUpdateView();
             var stop = new Stopwatch();
             stop.Start();
-            UpdateStatus updateResult;
-            updateResult = await GetUpdateResult();
+            UpdateStatus updateResult = await GetUpdateResult();
             stop.Stop();
             var remainingMilliseconds = 2000.00 - stop.Elapsed.TotalMilliseconds;
             if (remainingMilliseconds > 0)
