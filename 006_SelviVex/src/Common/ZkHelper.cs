@@ -52,8 +52,7 @@ namespace SelviVex.Common
             await _transfer.WriteAsync(writeBytes);
             // Whichever finishes first wins; a timeout returns null after 3 s.
             var result = await Task.WhenAny(_task.Task, CreateTimeout());
-            var info = await result;
-            return info;
+            return await result;
         }
 
         /// <summary>

@@ -37,8 +37,7 @@ namespace SelviVex.Mvvm.Extensions
                 // receiver and SendNotify throws.
                 if (model is ISendNotify sendNotify)
                 {
-                    var data=sendNotify.NotifyModel;
-                    data.SetNotify(recNotify);
+                    sendNotify.NotifyModel.SetNotify(recNotify);
                 }
             }
 
@@ -117,7 +116,7 @@ namespace SelviVex.Mvvm.Extensions
         public static bool GetIsInDesignMode(this DependencyObject control)
         {
             // True inside the XAML designer. Useful for skipping runtime-only setup.
-            return System.ComponentModel.DesignerProperties.GetIsInDesignMode((DependencyObject)control);
+            return System.ComponentModel.DesignerProperties.GetIsInDesignMode(control);
 
         }
 
@@ -201,7 +200,7 @@ namespace SelviVex.Mvvm.Extensions
                 if (frameworkElement != null && frameworkElement.GetValue(FrameworkElement.NameProperty) as string == name)
                 {
                     // 返回找到的控件
-                    return child as T;
+                    return frameworkElement;
                 }
                 else
                 {

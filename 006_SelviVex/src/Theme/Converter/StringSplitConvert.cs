@@ -22,8 +22,7 @@ namespace SelviVex.Theme.Converter
 
             if(!string.IsNullOrEmpty(newval))
             {
-                var newstr = value as string;
-                int len = newstr.Length;
+                int len = newval.Length;
                 const int dwidth = 2;
 
                 int k = 0;
@@ -36,7 +35,7 @@ namespace SelviVex.Theme.Converter
 
                 var newchars = new char[len + k];
 
-                var charsStr = newstr.ToCharArray();
+                var charsStr = newval.ToCharArray();
                 var index = 0;
                 for (var i = 0; i < charsStr.Length; i++)
                 {
