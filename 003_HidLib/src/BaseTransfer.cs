@@ -101,7 +101,7 @@ namespace HidLib
         private async Task ReadAsync()
         {
             var data = new byte[PacketBagLength];
-            _stream.ReadTimeout = -1;
+            _stream.ReadTimeout = Timeout.Infinite;
             while (_isReadData)
             {
                 try

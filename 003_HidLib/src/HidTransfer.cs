@@ -123,7 +123,7 @@ namespace HidLib
 
         private async Task ReadAsync()
         {
-            var data = new byte[32];
+            var data = new byte[PacketBagLength];
             _stream!.ReadTimeout = Timeout.Infinite;
             while (_isReadData)
             {
