@@ -14,11 +14,11 @@ namespace Update.UpdateHandel
         public override async void StartCheckUpdate()
         {
             ShowUpdateView();
-            var stop = new Stopwatch();
-            stop.Start();
+            var stopwatch = new Stopwatch();
+            stopwatch.Start();
             UpdateStatus updateResult = await GetUpdateResult();
-            stop.Stop();
-            var remainingMilliseconds = 2000.00 - stop.Elapsed.TotalMilliseconds;
+            stopwatch.Stop();
+            var remainingMilliseconds = 2000.00 - stopwatch.Elapsed.TotalMilliseconds;
             if (remainingMilliseconds > 0)
                 await Task.Delay((int)remainingMilliseconds);
             switch (updateResult)
